@@ -1,0 +1,35 @@
+using System.CodeDom.Compiler;
+using System.Configuration;
+using System.Diagnostics;
+
+namespace moreYun.Properties
+{
+	[GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
+	internal sealed class Settings : ApplicationSettingsBase
+	{
+		private static Settings defaultInstance = (Settings)SettingsBase.Synchronized(new Settings());
+
+		public static Settings Default
+		{
+			get
+			{
+				return defaultInstance;
+			}
+		}
+
+		[UserScopedSetting]
+		[DefaultSettingValue("AddIn")]
+		[DebuggerNonUserCode]
+		public string AddInDirectory
+		{
+			get
+			{
+				return (string)this["AddInDirectory"];
+			}
+			set
+			{
+				this["AddInDirectory"] = value;
+			}
+		}
+	}
+}
