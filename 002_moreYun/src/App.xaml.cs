@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace moreYun
+{
+	public partial class App : Application
+	{
+	}
+}
