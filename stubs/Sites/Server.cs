@@ -31,6 +31,7 @@ namespace Sites
 			new Dictionary<string, KeyValuePair<Encoding, Func<string, NameValueCollection, string>>>
 		{
 			{ "www.2tu.cc", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site2tu.Page) },
+			{ "www.7tvb.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site7tvb.Page) },
 		};
 
 		public static readonly List<XElement> Movies = XDocument.Load(Path.Combine(folder, "movies.xml")).Root.Elements("Movie").ToList();
