@@ -32,6 +32,8 @@ namespace Sites
 		{
 			{ "www.2tu.cc", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site2tu.Page) },
 			{ "www.7tvb.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site7tvb.Page) },
+			{ "www.370kan.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site370kan.Page) },
+			{ "www.93tvb.net", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site93tvb.Page) },
 		};
 
 		public static readonly List<XElement> Movies = XDocument.Load(Path.Combine(folder, "movies.xml")).Root.Elements("Movie").ToList();
