@@ -34,6 +34,11 @@ namespace Sites
 			{ "www.7tvb.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site7tvb.Page) },
 			{ "www.370kan.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site370kan.Page) },
 			{ "www.93tvb.net", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site93tvb.Page) },
+			{ "list.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
+			{ "search.video.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
+			{ "so.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
+			{ "www.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
+			{ "cache.video.qiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
 		};
 
 		public static readonly List<XElement> Movies = XDocument.Load(Path.Combine(folder, "movies.xml")).Root.Elements("Movie").ToList();
