@@ -24,21 +24,19 @@ namespace Sites
 		private static readonly Encoding gb2312 = Encoding.GetEncoding("gb2312");
 
 		/// <summary>
-		/// Each host: its charset and its pages, given the path and the query or form fields; an
-		/// unknown path gives null.
+		/// Each host's pages, given the path and the query or form fields; an unknown path gives null.
 		/// </summary>
-		private static readonly Dictionary<string, KeyValuePair<Encoding, Func<string, NameValueCollection, string>>> hosts =
-			new Dictionary<string, KeyValuePair<Encoding, Func<string, NameValueCollection, string>>>
+		private static readonly Dictionary<string, Func<string, NameValueCollection, string>> hosts = new Dictionary<string, Func<string, NameValueCollection, string>>
 		{
-			{ "www.2tu.cc", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site2tu.Page) },
-			{ "www.7tvb.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site7tvb.Page) },
-			{ "www.370kan.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site370kan.Page) },
-			{ "www.93tvb.net", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(gb2312, Site93tvb.Page) },
-			{ "list.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
-			{ "search.video.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
-			{ "so.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
-			{ "www.iqiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
-			{ "cache.video.qiyi.com", new KeyValuePair<Encoding, Func<string, NameValueCollection, string>>(Encoding.UTF8, SiteIqiyi.Page) },
+			{ "www.2tu.cc", Site2tu.Page },
+			{ "www.7tvb.com", Site7tvb.Page },
+			{ "www.370kan.com", Site370kan.Page },
+			{ "www.93tvb.net", Site93tvb.Page },
+			{ "list.iqiyi.com", SiteIqiyi.Page },
+			{ "search.video.iqiyi.com", SiteIqiyi.Page },
+			{ "so.iqiyi.com", SiteIqiyi.Page },
+			{ "www.iqiyi.com", SiteIqiyi.Page },
+			{ "cache.video.qiyi.com", SiteIqiyi.Page },
 		};
 
 		public static readonly List<XElement> Movies = XDocument.Load(Path.Combine(folder, "movies.xml")).Root.Elements("Movie").ToList();
@@ -96,7 +94,7 @@ namespace Sites
 					read += stream.Read(body, read, body.Length - read);
 
 				byte[] page = null;
-				KeyValuePair<Encoding, Func<string, NameValueCollection, string>> site;
+				Func<string, NameValueCollection, string> site;
 				if ((url.Host == "localhost" || url.Host == "127.0.0.1") && url.AbsolutePath.StartsWith("/update/"))
 				{
 					string file = Path.Combine(folder, "update", Path.GetFileName(url.AbsolutePath));
@@ -105,11 +103,13 @@ namespace Sites
 				}
 				else if (hosts.TryGetValue(url.Host, out site))
 				{
-					NameValueCollection fields = HttpUtility.ParseQueryString(url.Query, site.Key);
-					fields.Add(HttpUtility.ParseQueryString(Encoding.ASCII.GetString(body), site.Key));
-					string text = site.Value(url.AbsolutePath, fields);
+					// The iqiyi hosts send utf-8, the others gb2312.
+					Encoding charset = url.Host.Contains("qiyi") ? Encoding.UTF8 : gb2312;
+					NameValueCollection fields = HttpUtility.ParseQueryString(url.Query, charset);
+					fields.Add(HttpUtility.ParseQueryString(Encoding.ASCII.GetString(body), charset));
+					string text = site(url.AbsolutePath, fields);
 					if (text != null)
-						page = site.Key.GetBytes(text);
+						page = charset.GetBytes(text);
 				}
 				Write(stream, (page == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") + "\r\nContent-Length: " + (page ?? new byte[0]).Length + "\r\nConnection: close\r\n\r\n");
 				if (page != null)
