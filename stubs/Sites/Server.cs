@@ -159,12 +159,12 @@ namespace Sites
 		}
 
 		/// <summary>
-		/// The play list as VideoInfoList holds it before escaping: source$$entry#entry, sources
-		/// joined by $$$.
+		/// The play script of www.2tu.cc and www.7tvb.com: VideoInfoList=unescape('…') holds
+		/// source$$entry#entry, sources joined by $$$.
 		/// </summary>
 		public static string VideoInfoList(XElement movie)
 		{
-			return string.Join("$$$", movie.Elements("Source").Select(s => s.Field("Name") + "$$" + s.Value));
+			return "var VideoInfoList=unescape('" + Uri.EscapeDataString(string.Join("$$$", movie.Elements("Source").Select(s => s.Field("Name") + "$$" + s.Value))) + "');";
 		}
 
 		/// <summary>

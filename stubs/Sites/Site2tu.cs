@@ -31,7 +31,7 @@ namespace Sites
 					+ "</dd></dl><script>var GvodUrls = \"" + movie.Element("Source").Value.Replace("#", "###") + "\";</script>");
 			if (path.StartsWith("/GvodPlay/"))
 				return Frame("<script type=\"text/javascript\" src=\"/playdata/" + movie.Field("Id") + ".js\"></script>", "");
-			return "var VideoInfoList=unescape('" + Uri.EscapeDataString(Server.VideoInfoList(movie)) + "');";
+			return Server.VideoInfoList(movie);
 		}
 
 		/// <summary>

@@ -41,7 +41,7 @@ namespace Sites
 					+ "-0-0.html'>播放</a></div>", "<div><a href=\"/\">首页</a>&nbsp;&nbsp;&raquo;&nbsp;&nbsp;<a href=\"/\">" + movie.Field("Category") + "</a></div>");
 			if (path.StartsWith("/play/"))
 				return Frame("", "<div><div><script type=\"text/javascript\" src=\"/playdata/" + movie.Field("Id") + ".js\"></script></div></div>");
-			return "var VideoInfoList=unescape('" + Uri.EscapeDataString(Server.VideoInfoList(movie)) + "');";
+			return Server.VideoInfoList(movie);
 		}
 
 		/// <summary>
