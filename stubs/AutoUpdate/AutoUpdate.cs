@@ -1,7 +1,7 @@
 // Stand-in for AutoUpdate.exe, the separate updater program that moreYun starts: run beside
-// moreYun.exe, it fetches the server's UpdateList.xml with the program's AppUpdater, downloads
-// the newer files from the server's Url into its folder and writes the server's list over the
-// local one.
+// moreYun.exe, it fetches the server's UpdateList.xml with the program's AppUpdater (its source
+// compiled in, so that moreYun.exe is not loaded and can be replaced), downloads the newer
+// files from the server's Url into its folder and writes the server's list over the local one.
 using System;
 using System.Collections;
 using System.IO;
