@@ -33,6 +33,9 @@ public class ToolkitTests
 		List<string[]> records = Cutter.CutStrings("<tr><td>1</td><td>2</td></tr><tr><td>3</td><td>4</td></tr>", "<td>(*)</td><td>(*)</td>", "(*)");
 		Assert.Equal(new[] { new[] { "1", "2" }, new[] { "3", "4" } }, records);
 		Assert.Null(Cutter.CutStrings("", "<td>(*)</td>", "(*)"));
+		Assert.Null(Cutter.CutStrings("<td>1</td>", "<td></td>", "(*)"));
+		Assert.Equal(new[] { new[] { "1", "" }, new[] { "3", "4" } }, Cutter.CutStrings("<td>1</td><td></td><td>3</td><td>4</td>", "<td>(*)</td><td>(*)</td>", "(*)"));
+		Assert.Equal(new[] { new[] { "1", "2" }, new[] { "3", "4" } }, Cutter.CutStrings("1</td><td>2</td>3</td><td>4</td>", "(*)</td><td>(*)</td>", "(*)"));
 	}
 
 	[Fact]
@@ -77,6 +80,7 @@ public class ToolkitTests
 	{
 		Assert.Equal("http://www.a.com", CollectTools.UrlCheck(" www.a.com "));
 		Assert.Equal("http://www.a.com/x", CollectTools.UrlCheck("http://www.a.com/x"));
+		Assert.Equal("https://www.a.com/x", CollectTools.UrlCheck("https://www.a.com/x"));
 		Assert.Null(CollectTools.UrlCheck(null));
 	}
 

@@ -132,7 +132,8 @@ public class Cutter
         // bounds one field. Example: rule "<td>(*)</td><td>(*)</td>" with identifier "(*)" gives
         // markers "<td>", "</td><td>", "</td>", so two fields per record.
         var strHost = strRule.Split(new string[] { strIdentifier }, StringSplitOptions.None);
-        if (strHost.Length == 0)
+        // A rule without the identifier has no field, so it gives null too.
+        if (strHost.Length < 2)
         {
             return null;
         }
@@ -154,6 +155,12 @@ public class Cutter
             {
                 list.Add(lstStr.ToArray());
                 lstStr.Clear();
+            }
+            // The source is kept from the last marker onward, so a rule that begins with the
+            // identifier takes that marker as the begin marker of the next record.
+            if (strHost[0] == string.Empty)
+            {
+                strHost[0] = strHost[strHost.Length - 1];
             }
         } while (strSource != string.Empty);
         return list;
@@ -211,7 +218,7 @@ public class Cutter
                 else
                 {
                     endIndex = strSource.IndexOf(strEnd, inttmp);
-                    if (endIndex > inttmp)
+                    if (endIndex >= inttmp)
                     {
                         lstStr.Add(strSource.Substring(inttmp, endIndex - inttmp));
                         // The source is kept from the end marker onward, not past it, so that

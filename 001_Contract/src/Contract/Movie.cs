@@ -119,7 +119,7 @@ public static class CollectTools
         if (url != null)
         {
             url = url.Trim();
-            if (url.IndexOf("http://", 0) == -1)
+            if (url.IndexOf("http://", 0) == -1 && url.IndexOf("https://", 0) == -1)
             {
                 url = "http://" + url;
             }
@@ -140,13 +140,15 @@ public static class CollectTools
         // must check for null rather than expect an exception.
         try
         {
-            System.Net.WebClient wc = new System.Net.WebClient();
-            Byte[] pageData = wc.DownloadData(url);
+            using (System.Net.WebClient wc = new System.Net.WebClient())
+            {
+                Byte[] pageData = wc.DownloadData(url);
 
-            // The bytes are decoded with the charset the caller names, not the one the server
-            // reports, so a wrong name garbles the text without any error.
-            string pageHtml = Encoding.GetEncoding(encode).GetString(pageData);
-            return pageHtml;
+                // The bytes are decoded with the charset the caller names, not the one the server
+                // reports, so a wrong name garbles the text without any error.
+                string pageHtml = Encoding.GetEncoding(encode).GetString(pageData);
+                return pageHtml;
+            }
         }
         catch (Exception)
         {
@@ -165,12 +167,14 @@ public static class CollectTools
         // As with GetHtml, any failure returns null instead of throwing.
         try
         {
-            System.Net.WebClient wc = new System.Net.WebClient();
-            // The form values are sent URL-encoded as the body of the POST.
-            wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-            Byte[] pageData = wc.UploadValues(url, "POST", postVars);
-            string pageHtml = Encoding.GetEncoding(encode).GetString(pageData);
-            return pageHtml;
+            using (System.Net.WebClient wc = new System.Net.WebClient())
+            {
+                // The form values are sent URL-encoded as the body of the POST.
+                wc.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+                Byte[] pageData = wc.UploadValues(url, "POST", postVars);
+                string pageHtml = Encoding.GetEncoding(encode).GetString(pageData);
+                return pageHtml;
+            }
         }
         catch (Exception)
         {
