@@ -245,7 +245,7 @@ namespace moreYun
 		}
 
 		private delegate void DELBindListView(List<Contract.Movie> movies);
-		private void GetMovies(object par)
+		private List<Contract.Movie> GetMovies(object par)
 		{
 			List<Contract.Movie> movies = new List<Contract.Movie>();
 			object[] paramters = par as object[];
@@ -259,17 +259,17 @@ namespace moreYun
 					serarchTypes[1], serarchTypes[2]);
 			}
 			else
-				movies = this.website.CollectListPage(url.ToString());
+				movies = website.CollectListPage(url.ToString());
 			// Details are collected on a separate thread, so the list is shown before every
 			// content page has been fetched.
 			Thread thdVibrateState = new Thread(GetMoviesInfo);
 			thdVibrateState.Start(new object[] { website, movies });
-			// Invoke is synchronous, so MList is already set when this returns. MovieCache depends
-			// on that to read the fresh list.
+			// Invoke is synchronous, so the list is shown before MovieCache caches it.
 			if (!this.Dispatcher.CheckAccess())
 				this.Dispatcher.Invoke(new DELBindListView(this.BindListView), new object[] { movies });
 			else
 				BindListView(movies);
+			return movies;
 		}
 
 		private void GetMoviesInfo(object par)
@@ -315,13 +315,13 @@ namespace moreYun
 			Contract.IMovieWebsite website = paraters[0] as Contract.IMovieWebsite;
 			if (url is object[])
 			{
-				// Search parameters are joined without separators: keyword "abc", page 2 and type
-				// "1" give "abc21", which is then prefixed with the site's SearchUrl.
+				// Search parameters are joined with a line break after each: keyword "abc", page 2 and
+				// type "1" give "abc\n2\n1\n", which is then prefixed with the site's SearchUrl.
 				object[] types = url as object[];
 				StringBuilder strBuilder = new StringBuilder();
 				foreach (object o in types)
 				{
-					strBuilder.Append(o);
+					strBuilder.Append(o).Append('\n');
 				}
 				cacheKey = strBuilder.ToString();
 			}
@@ -335,9 +335,7 @@ namespace moreYun
 				// A default policy sets no expiration, so entries stay until the process ends or
 				// the cache trims them under memory pressure.
 				CacheItemPolicy policy = new CacheItemPolicy();
-				GetMovies(par);
-				// MList was set by BindListView inside GetMovies.
-				movie = MList;
+				movie = GetMovies(par);
 				cache.Set(cacheKey, movie, policy);
 			}
 			else
