@@ -31,6 +31,10 @@ public class Site93tvbTests
 		website.CollectContentPage(ref movie, "http://www.93tvb.net/movie/4.html");
 		Assert.Equal(new[] { "更新至2集", "国产剧", "大陆", "2013-01-02", "江南小镇上两家人的三代恩怨。", "http://www.93tvb.net/play/4-1-1.html" },
 			new[] { movie.State, movie.Type, movie.Area, movie.UpdateTime, movie.Introduce, movie.PlayUrl });
+		// A title with no play links yet gives the site root, which CollectPlayPage skips.
+		movie = new Movie();
+		website.CollectContentPage(ref movie, "http://www.93tvb.net/movie/7.html");
+		Assert.Equal(new[] { "预告", "http://www.93tvb.net" }, new[] { movie.State, movie.PlayUrl });
 	}
 
 	[Fact]

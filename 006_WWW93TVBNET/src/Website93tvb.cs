@@ -129,8 +129,9 @@ namespace WWW_93TVB_NET
                     // from the parsed tree.
                     m.Introduce = CollectTools.RemoveAllHtml(Cutter.CutString(html, "<div class=\"des\">", "</div>", 0));
                     // The first play link becomes PlayUrl. Its href is relative, so the site root
-                    // is prefixed.
-                    m.PlayUrl = websiteUrl + doc.DocumentNode.SelectSingleNode("/html[1]/body[1]/div[1]/div[5]/div[1]/div[3]/ul[1]/li[1]/a[1]").Attributes["href"].Value;
+                    // is prefixed; a page without play links gives the site root, which
+                    // CollectPlayPage skips.
+                    m.PlayUrl = websiteUrl + doc.DocumentNode.SelectSingleNode("/html[1]/body[1]/div[1]/div[5]/div[1]/div[3]/ul[1]/li[1]/a[1]")?.Attributes["href"].Value;
                 }
             }
         }
@@ -158,6 +159,9 @@ namespace WWW_93TVB_NET
                 {
                     foreach (HtmlNode node in nodes)
                     {
+                        // An item without its image or its paragraphs is skipped.
+                        if (node.SelectSingleNode("./a[1]/img[1]") == null || node.SelectSingleNode("./p[3]") == null)
+                            continue;
                         Movie m = new Movie();
                         m.Image = websiteUrl + node.SelectSingleNode("./a[1]/img[1]").Attributes["src"].Value;
                         m.Name = node.SelectSingleNode("./h4[1]/a[1]").InnerText;
@@ -242,8 +246,9 @@ namespace WWW_93TVB_NET
                         // second request is made for that script.
                         string jsUrl = websiteUrl + node.Attributes["src"].Value;
                         string jsHtml = CollectTools.GetHtml(jsUrl, charset);
-                        // Only the array body between "VideoListJson=[" and "],urlinfo" is kept.
-                        string playList = Cutter.CutString(jsHtml, "VideoListJson=[", "],urlinfo", 0);
+                        // Only the array body between "VideoListJson=[" and "],urlinfo" is kept; a
+                        // failed request gives an empty list.
+                        string playList = Cutter.CutString(jsHtml ?? string.Empty, "VideoListJson=[", "],urlinfo", 0);
                         m.PlayList = PlayListProcess(CollectTools.ToGB2312(playList));
                     }
                 }
@@ -259,13 +264,13 @@ namespace WWW_93TVB_NET
             StringBuilder sbAll = new StringBuilder();
             foreach (string ji in jiList)
             {
-                // Each piece must contain ",[". The text before it is the source name and the text
-                // after it is the URL list.
+                // The text before ",[" is the source name and the text after it is the URL list; a
+                // piece without it is a source with no URLs.
                 string[] sets = CollectTools.Split(ji, ",[");
                 // Quotes and opening brackets are removed so that only the bare source name
                 // remains.
                 sbAll.Append(string.Format("==={0}$$$", sets[0].Replace("'", "").Replace("[", "")));
-                string[] urls = CollectTools.Split(sets[1], "','");
+                string[] urls = sets.Length > 1 ? CollectTools.Split(sets[1], "','") : new string[0];
                 foreach (string url in urls)
                 {
                     // Only the quotes are stripped here. Any other characters in a URL pass

@@ -28,7 +28,7 @@ namespace Sites
 				return Frame("", "<dl><dt><img src=\"" + movie.Field("Image") + "\" /></dt><dd><ul><li>名称：<span>" + movie.Field("Name")
 					+ "</span></li><li>更新：<span>" + movie.Field("UpdateTime") + "</span></li><li>导演：<span>" + movie.Field("Director")
 					+ "</span></li><li>年份：<span>" + movie.Field("Year") + "</span></li></ul></dd><dd class=\"cb f14\">" + movie.Field("Introduce")
-					+ "</dd></dl><script>var GvodUrls = \"" + movie.Element("Source").Value.Replace("#", "###") + "\";</script>");
+					+ "</dd></dl><script>var GvodUrls = \"" + ((string)movie.Element("Source") ?? "").Replace("#", "###") + "\";</script>");
 			if (path.StartsWith("/GvodPlay/"))
 				return Frame("<script type=\"text/javascript\" src=\"/playdata/" + movie.Field("Id") + ".js\"></script>", "");
 			return Server.VideoInfoList(movie);

@@ -32,7 +32,7 @@ namespace Sites
 			if (path.StartsWith("/movie/"))
 				return Frame("<div><div><div><p>状态：" + movie.Field("State") + "</p><p>类型：" + movie.Field("Category") + "</p><p>主演：" + movie.Field("Actor")
 					+ "</p><p>地区：" + movie.Field("Area") + "</p><p>更新：" + movie.Field("UpdateTime") + "</p></div></div><div class=\"des\">"
-					+ movie.Field("Introduce") + "</div><div><ul><li><a href=\"/play/" + movie.Field("Id") + "-1-1.html\">播放</a></li></ul></div></div>");
+					+ movie.Field("Introduce") + "</div>" + (movie.Element("Source") == null ? "" : "<div><ul><li><a href=\"/play/" + movie.Field("Id") + "-1-1.html\">播放</a></li></ul></div>") + "</div>");
 			if (path.StartsWith("/play/"))
 				return Frame("<div><div><div><script type=\"text/javascript\" src=\"/playdata/" + movie.Field("Id") + ".js\"></script></div></div></div>");
 			return "var VideoListJson=" + Server.VideoListJson(movie) + ",urlinfo='http://www.93tvb.net/play/';";

@@ -58,7 +58,7 @@ namespace Sites
 			if (found == null)
 				return null;
 			if (path.StartsWith("/avlist/"))
-				return "var tvInfoJs={\"data\":{\"vlist\":[" + string.Join(",", found.Element("Source").Value.Split('#').Select(e => e.Split('$'))
+				return "var tvInfoJs={\"data\":{\"vlist\":[" + string.Join(",", found.Elements("Source").Take(1).SelectMany(s => s.Value.Split('#')).Select(e => e.Split('$'))
 					.Select(e => "{\"vn\":\"" + e[0] + "\",\"vid\":\"" + e[1] + "\"}")) + "]}};";
 			string album = "albumId : \"" + found.Field("Id") + "\", pid : \"1\", ptype : \"2\", \"playerType\":\"flash\"";
 			if (Regex.IsMatch(path, @"/\d{8}/"))
