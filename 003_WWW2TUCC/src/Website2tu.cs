@@ -92,6 +92,11 @@ namespace WWW_2TU_CC
 
             //选取需要的父元素，根据特征值确定
             HtmlNode root = contentPageDoc.DocumentNode.SelectSingleNode("/html[1]/body[1]/div[4]/div[2]/div[2]");
+            // A page without it leaves the movie unchanged too.
+            if (root == null)
+            {
+                return;
+            }
 
             // The selectors start with "//", so they search the whole document, not just root;
             // root only has to be non-null.
@@ -228,8 +233,8 @@ namespace WWW_2TU_CC
 
                     string playListBuffer = CollectTools.GetHtml(jsAddr, charset);
                     // The list is stored escaped inside unescape('...') and is URL-decoded before
-                    // parsing.
-                    string encodedplayList = Cutter.CutString(playListBuffer, "VideoInfoList=unescape('", "'");
+                    // parsing; a failed request gives an empty list.
+                    string encodedplayList = Cutter.CutString(playListBuffer ?? string.Empty, "VideoInfoList=unescape('", "'");
                     m.PlayList = PlayListProcess(CollectTools.UrlDecode(encodedplayList));
                 }
             }
