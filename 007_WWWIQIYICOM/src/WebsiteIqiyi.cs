@@ -196,11 +196,12 @@ namespace WWW_IQIYI_COM
                     #region 电视剧
                     // m.Introduce briefly holds the raw tvDesc text, which still contains the
                     // album link. The regex below searches this text, so the assignment must come
-                    // before it.
+                    // before it; the link and markup are removed after it.
                     m.Introduce = Cutter.CutString(html, "\"tvDesc\":\"", "\",\"", 0);
 
                     string regex = "href=\"(http:\\/\\/www.[i]?qiyi.com\\/dianshiju\\/\\d{8}\\/\\w+.html)\"";
                     string albumSourceUrl = Cutter.CutString(m.Introduce, regex);
+                    m.Introduce = CollectTools.RemoveAllHtml(CollectTools.RemoveHref(m.Introduce));
                     string sourceContent = CollectTools.GetHtml(albumSourceUrl, charset);
                     if (sourceContent != null)
                     {
@@ -244,6 +245,7 @@ namespace WWW_IQIYI_COM
 
                     string regex = "href=\"(http:\\/\\/www.[i]?qiyi.com\\/dongman\\/\\d{8}\\/\\w+.html)\"";
                     string albumSourceUrl = Cutter.CutString(m.Introduce, regex);
+                    m.Introduce = CollectTools.RemoveAllHtml(CollectTools.RemoveHref(m.Introduce));
                     string sourceContent = CollectTools.GetHtml(albumSourceUrl, charset);
                     if (sourceContent != null)
                     {
@@ -273,7 +275,7 @@ namespace WWW_IQIYI_COM
             string html = CollectTools.GetHtml(searchUrl + "q_" + CollectTools.UrlEncode(searchWord, charset) + "_ctg_" + searchType + "_page_" + page, charset);
             // Only the fragment inside the List div is parsed, so the lists sit at the document
             // root and "/ul" finds them.
-            string json = Cutter.CutString(html, "<div class=\"List\">", "</div>");
+            string json = Cutter.CutString(html ?? string.Empty, "<div class=\"List\">", "</div>");
 
             List<Movie> ml = new List<Movie>();
             if (html != null)
@@ -378,13 +380,12 @@ namespace WWW_IQIYI_COM
             }
             else
             {
-                // When the category feed fetch fails, the first page of that feed is fetched
-                // instead. The requested page number is therefore lost, and a later page request
-                // can return page one's items.
+                // When the category feed fetch fails, the same page of that feed is fetched once
+                // more; if that fails too, the list is empty.
                 if (url.IndexOf("http://search.video.iqiyi.com/category/") > -1)
                 {
-                    html = CollectTools.GetHtml("http://search.video.iqiyi.com/category/_E7_94_B5_E5_BD_B1_20_E7_B2_A4_E8_AF_AD/1/5/1/25//www//", charset);
-                    string json = Cutter.CutString(html, "[{", "}]");
+                    html = CollectTools.GetHtml(url, charset);
+                    string json = Cutter.CutString(html ?? string.Empty, "[{", "}]");
                     string[] jsons = CollectTools.Split(json, "},{");
 
                     foreach (string j in jsons)
