@@ -21,7 +21,7 @@ public class Stand
 	private Stand()
 	{
 		WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Sites.Server.Start(0));
-		string addIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "002_moreYun", "src", "bin", "Debug", "AddIn");
+		string addIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "moreYun", "bin", "Debug", "AddIn");
 		AttributedModelServices.ComposeParts(new CompositionContainer(new DirectoryCatalog(addIn)), new object[] { this });
 	}
 
