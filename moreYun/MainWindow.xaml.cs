@@ -147,8 +147,8 @@ namespace moreYun
 			}
 			else
 				par = new object[] { txtSearchWord.Text, page, cboSearchType.SelectedValue };
-			Thread thdVibrateState = new Thread(MovieCache);
-			thdVibrateState.Start(new object[] { website, par });
+			Thread thdLoad = new Thread(MovieCache);
+			thdLoad.Start(new object[] { website, par });
 		}
 
 		/// <summary>
@@ -188,8 +188,8 @@ namespace moreYun
 				this.Loading.Visibility = Visibility.Visible;
 				listViewMovies.Visibility = Visibility.Hidden;
 				object par = CollectTools.ToListUrl(listBoxNav.SelectedValue.ToString(), page);
-				Thread thdVibrateState = new Thread(MovieCache);
-				thdVibrateState.Start(new object[] { website, par });
+				Thread thdLoad = new Thread(MovieCache);
+				thdLoad.Start(new object[] { website, par });
 			}
 		}
 
@@ -200,8 +200,8 @@ namespace moreYun
 			txtPage.Text = page.ToString();
 			this.Loading.Visibility = Visibility.Visible;
 			listViewMovies.Visibility = Visibility.Hidden;
-			Thread thdVibrateState = new Thread(MovieCache);
-			thdVibrateState.Start(new object[] { website, new object[] { this.txtSearchWord.Text, page, this.cboSearchType.SelectedValue } });
+			Thread thdLoad = new Thread(MovieCache);
+			thdLoad.Start(new object[] { website, new object[] { this.txtSearchWord.Text, page, this.cboSearchType.SelectedValue } });
 		}
 
 		private void txtSearchWord_KeyUp(object sender, KeyEventArgs e)
@@ -221,11 +221,11 @@ namespace moreYun
 				txtPage.Text = page.ToString();
 				this.Loading.Visibility = Visibility.Visible;
 				listViewMovies.Visibility = Visibility.Hidden;
-				Thread thdVibrateState = new Thread(MovieCache);
+				Thread thdLoad = new Thread(MovieCache);
 				if (flag == 1)
-					thdVibrateState.Start(new object[] { website, new object[] { txtSearchWord.Text, page, cboSearchType.SelectedValue } });
+					thdLoad.Start(new object[] { website, new object[] { txtSearchWord.Text, page, cboSearchType.SelectedValue } });
 				else
-					thdVibrateState.Start(new object[] { website, CollectTools.ToListUrl(listBoxNav.SelectedValue.ToString(), page) });
+					thdLoad.Start(new object[] { website, CollectTools.ToListUrl(listBoxNav.SelectedValue.ToString(), page) });
 			}
 			else
 				page = 1;
@@ -237,33 +237,33 @@ namespace moreYun
 			txtPage.Text = page.ToString();
 			this.Loading.Visibility = Visibility.Visible;
 			listViewMovies.Visibility = Visibility.Hidden;
-			Thread thdVibrateState = new Thread(this.MovieCache);
+			Thread thdLoad = new Thread(this.MovieCache);
 			if (flag == 1)
-				thdVibrateState.Start(new object[] { website, new object[] { txtSearchWord.Text, page, cboSearchType.SelectedValue } });
+				thdLoad.Start(new object[] { website, new object[] { txtSearchWord.Text, page, cboSearchType.SelectedValue } });
 			else
-				thdVibrateState.Start(new object[] { website, CollectTools.ToListUrl(listBoxNav.SelectedValue.ToString(), page) });
+				thdLoad.Start(new object[] { website, CollectTools.ToListUrl(listBoxNav.SelectedValue.ToString(), page) });
 		}
 
 		private delegate void DELBindListView(List<Contract.Movie> movies);
 		private List<Contract.Movie> GetMovies(object par)
 		{
-			List<Contract.Movie> movies = new List<Contract.Movie>();
-			object[] paramters = par as object[];
-			object url = paramters[1];
-			Contract.IMovieWebsite website = paramters[0] as Contract.IMovieWebsite;
+			List<Contract.Movie> movies;
+			object[] parameters = par as object[];
+			object url = parameters[1];
+			Contract.IMovieWebsite website = parameters[0] as Contract.IMovieWebsite;
 			// An object[] argument means a keyword search. Anything else is a list page URL.
 			if (url is object[])
 			{
-				object[] serarchTypes = url as object[];
-				movies = website.CollectSearchPage(serarchTypes[0].ToString(),
-					serarchTypes[1], serarchTypes[2]);
+				object[] searchParameters = url as object[];
+				movies = website.CollectSearchPage(searchParameters[0].ToString(),
+					searchParameters[1], searchParameters[2]);
 			}
 			else
 				movies = website.CollectListPage(url.ToString());
 			// Details are collected on a separate thread, so the list is shown before every
 			// content page has been fetched.
-			Thread thdVibrateState = new Thread(GetMoviesInfo);
-			thdVibrateState.Start(new object[] { website, movies });
+			Thread thdInfo = new Thread(GetMoviesInfo);
+			thdInfo.Start(new object[] { website, movies });
 			// Invoke is synchronous, so the list is shown before MovieCache caches it.
 			if (!this.Dispatcher.CheckAccess())
 				this.Dispatcher.Invoke(new DELBindListView(this.BindListView), new object[] { movies });
@@ -274,19 +274,15 @@ namespace moreYun
 
 		private void GetMoviesInfo(object par)
 		{
-			object[] paramters = par as object[];
-			object o = paramters[1];
-			Contract.IMovieWebsite website = paramters[0] as Contract.IMovieWebsite;
-			List<Contract.Movie> movies = o as List<Contract.Movie>;
-			List<Contract.Movie> movie = new List<Contract.Movie>();
+			object[] parameters = par as object[];
+			Contract.IMovieWebsite website = parameters[0] as Contract.IMovieWebsite;
+			List<Contract.Movie> movies = parameters[1] as List<Contract.Movie>;
 			Contract.Movie m;
 			foreach (Contract.Movie mvs in movies)
 			{
-				m = new Contract.Movie();
 				m = mvs;
 				website.CollectContentPage(ref m, m.ContentUrl);
 				m.Introduce = CollectTools.RemoveAllHtml(m.Introduce);
-				movie.Add(m);
 			}
 		}
 
@@ -310,16 +306,16 @@ namespace moreYun
 		private void MovieCache(object par)
 		{
 			string cacheKey;
-			object[] paraters = par as object[];
-			object url = paraters[1];
-			Contract.IMovieWebsite website = paraters[0] as Contract.IMovieWebsite;
+			object[] parameters = par as object[];
+			object url = parameters[1];
+			Contract.IMovieWebsite website = parameters[0] as Contract.IMovieWebsite;
 			if (url is object[])
 			{
 				// Search parameters are joined with a line break after each: keyword "abc", page 2 and
 				// type "1" give "abc\n2\n1\n", which is then prefixed with the site's SearchUrl.
-				object[] types = url as object[];
+				object[] searchParameters = url as object[];
 				StringBuilder strBuilder = new StringBuilder();
-				foreach (object o in types)
+				foreach (object o in searchParameters)
 				{
 					strBuilder.Append(o).Append('\n');
 				}
@@ -329,21 +325,21 @@ namespace moreYun
 				cacheKey = url.ToString();
 			cacheKey = website.SearchUrl + cacheKey;
 			ObjectCache cache = MemoryCache.Default;
-			List<Contract.Movie> movie = cache[cacheKey] as List<Contract.Movie>;
-			if (movie == null)
+			List<Contract.Movie> movies = cache[cacheKey] as List<Contract.Movie>;
+			if (movies == null)
 			{
 				// A default policy sets no expiration, so entries stay until the process ends or
 				// the cache trims them under memory pressure.
 				CacheItemPolicy policy = new CacheItemPolicy();
-				movie = GetMovies(par);
-				cache.Set(cacheKey, movie, policy);
+				movies = GetMovies(par);
+				cache.Set(cacheKey, movies, policy);
 			}
 			else
 			{
 				if (!this.Dispatcher.CheckAccess())
-					this.Dispatcher.Invoke(new DELBindListView(this.BindListView), new object[] { movie });
+					this.Dispatcher.Invoke(new DELBindListView(this.BindListView), new object[] { movies });
 				else
-					BindListView(movie);
+					BindListView(movies);
 			}
 		}
 		/// <summary>
@@ -403,7 +399,7 @@ namespace moreYun
 				this.Dispatcher.Invoke(new DelUpdate(this.CloseWindow), null);
 				return;
 			}
-			Hashtable updateFileList = new Hashtable();
+			Hashtable updateFileList;
 			destPath = tempUpdatePath + "\\UpdateList.xml";
 			// If no list was downloaded, the check stops without telling the user.
 			if (!File.Exists(destPath)) 
