@@ -131,9 +131,9 @@ public class Cutter
         // The rule is split into markers at the identifier, and each pair of neighbouring markers
         // bounds one field. Example: rule "<td>(*)</td><td>(*)</td>" with identifier "(*)" gives
         // markers "<td>", "</td><td>", "</td>", so two fields per record.
-        var strHost = strRule.Split(new string[] { strIdentifier }, StringSplitOptions.None);
+        var strMarkers = strRule.Split(new string[] { strIdentifier }, StringSplitOptions.None);
         // A rule without the identifier has no field, so it gives null too.
-        if (strHost.Length < 2)
+        if (strMarkers.Length < 2)
         {
             return null;
         }
@@ -144,9 +144,9 @@ public class Cutter
         // source.
         do
         {
-            for (var ruleIndex = 0; ruleIndex < strHost.Length - 1; ruleIndex++)
+            for (var ruleIndex = 0; ruleIndex < strMarkers.Length - 1; ruleIndex++)
             {
-                cutString(ref lstStr, ref strSource, strHost[ruleIndex], strHost[ruleIndex + 1]);
+                cutString(ref lstStr, ref strSource, strMarkers[ruleIndex], strMarkers[ruleIndex + 1]);
             }
 
             // A pass that found no fields adds no record. A partly matched pass still adds the
@@ -158,9 +158,9 @@ public class Cutter
             }
             // The source is kept from the last marker onward, so a rule that begins with the
             // identifier takes that marker as the begin marker of the next record.
-            if (strHost[0] == string.Empty)
+            if (strMarkers[0] == string.Empty)
             {
-                strHost[0] = strHost[strHost.Length - 1];
+                strMarkers[0] = strMarkers[strMarkers.Length - 1];
             }
         } while (strSource != string.Empty);
         return list;
@@ -205,22 +205,22 @@ public class Cutter
         }
         else
         {
-            // IndexOf returns -1 when strBegin is missing, so inttmp is then strBegin.Length - 1.
-            // The test below is therefore true only when the marker is found.
-            var inttmp = strSource.IndexOf(strBegin, 0) + strBegin.Length;
-            if (inttmp > strBegin.Length - 1)
+            // IndexOf returns -1 when strBegin is missing, so intFieldBegin is then
+            // strBegin.Length - 1. The test below is therefore true only when the marker is found.
+            var intFieldBegin = strSource.IndexOf(strBegin, 0) + strBegin.Length;
+            if (intFieldBegin > strBegin.Length - 1)
             {
                 if (strEnd == string.Empty)
                 {
-                    lstStr.Add(strSource.Substring(inttmp, strSource.Length - inttmp));
+                    lstStr.Add(strSource.Substring(intFieldBegin, strSource.Length - intFieldBegin));
                     strSource = string.Empty;
                 }
                 else
                 {
-                    endIndex = strSource.IndexOf(strEnd, inttmp);
-                    if (endIndex >= inttmp)
+                    endIndex = strSource.IndexOf(strEnd, intFieldBegin);
+                    if (endIndex >= intFieldBegin)
                     {
-                        lstStr.Add(strSource.Substring(inttmp, endIndex - inttmp));
+                        lstStr.Add(strSource.Substring(intFieldBegin, endIndex - intFieldBegin));
                         // The source is kept from the end marker onward, not past it, so that
                         // marker can be the begin marker of the next field.
                         strSource = strSource.Substring(endIndex);

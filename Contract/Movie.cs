@@ -224,22 +224,19 @@ public static class CollectTools
     /// <returns></returns>
     public static string ToGB2312(string str)
     {
-        MatchEvaluator evaluator = new MatchEvaluator(myUnicode);
+        MatchEvaluator evaluator = new MatchEvaluator(UnicodeEscapeToChar);
         // "\w" also matches non-hex letters and "_", and such a match makes int.Parse throw. Each
         // match is swapped for one UTF-16 char.
         return Regex.Replace(str, @"\\u([\w]{2})([\w]{2})", evaluator);
     }
-    private static string myUnicode(Match m)
+    private static string UnicodeEscapeToChar(Match m)
     {
-        string rstString = "";
-
         byte[] bts = new byte[2];
 
         bts[0] = (byte)int.Parse(m.Groups[2].Value, NumberStyles.HexNumber);
         bts[1] = (byte)int.Parse(m.Groups[1].Value, NumberStyles.HexNumber);
 
-        rstString = Encoding.Unicode.GetString(bts);
-        return rstString;
+        return Encoding.Unicode.GetString(bts);
     }
 
     /// <summary>
