@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using Contract;
 using HtmlAgilityPack;
-using WWW_2TU_CC;
 
 namespace WWW_2TU_CC
 {
@@ -163,7 +162,7 @@ namespace WWW_2TU_CC
             url = CollectTools.UrlCheck(url);
 
             //发送http请求，获取并检查列表页的html是否符合预期
-            HtmlDocument contentPageDoc = new HtmlDocument();
+            HtmlDocument listPageDoc = new HtmlDocument();
             string html = CollectTools.GetHtml(url, charset);
             List<Movie> listResult = new List<Movie>();
             // On a failed request an empty list is returned rather than null, so callers can
@@ -173,10 +172,10 @@ namespace WWW_2TU_CC
                 return listResult;
             }
 
-            contentPageDoc.LoadHtml(html);
+            listPageDoc.LoadHtml(html);
 
             //选择列表中的节点
-            HtmlNodeCollection resultList = contentPageDoc.DocumentNode.SelectNodes("/html[1]/body[1]/div[4]/div[2]/div[2]/div[1]/dl");
+            HtmlNodeCollection resultList = listPageDoc.DocumentNode.SelectNodes("/html[1]/body[1]/div[4]/div[2]/div[2]/div[1]/dl");
 
             //对列表中的节点，分类别进行处理
             if (resultList != null)
@@ -234,8 +233,8 @@ namespace WWW_2TU_CC
                     string playListBuffer = CollectTools.GetHtml(jsAddr, charset);
                     // The list is stored escaped inside unescape('...') and is URL-decoded before
                     // parsing; a failed request gives an empty list.
-                    string encodedplayList = Cutter.CutString(playListBuffer ?? string.Empty, "VideoInfoList=unescape('", "'");
-                    m.PlayList = PlayListProcess(CollectTools.UrlDecode(encodedplayList));
+                    string encodedPlayList = Cutter.CutString(playListBuffer ?? string.Empty, "VideoInfoList=unescape('", "'");
+                    m.PlayList = PlayListProcess(CollectTools.UrlDecode(encodedPlayList));
                 }
             }
         }
@@ -250,12 +249,12 @@ namespace WWW_2TU_CC
                 // Each group must contain "$$"; without it buffer has one element and buffer[1]
                 // throws.
                 string[] buffer = CollectTools.Split(group, @"$$");
-                string groups_name = buffer[0];
+                string groupName = buffer[0];
                 string[] movies = CollectTools.Split(buffer[1], @"#");
                 
                 // Output format: each group is "===name$$$" followed by its entries, each ending
                 // in "---". Input "A$$x#y$$$B$$z" becomes "===A$$$x---y---===B$$$z---".
-                resultRaw.Append(string.Format(@"==={0}$$$", groups_name));
+                resultRaw.Append(string.Format(@"==={0}$$$", groupName));
                 foreach (string movie in movies)
                 {
                     resultRaw.Append(string.Format(@"{0}---", movie));

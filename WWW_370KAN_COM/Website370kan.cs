@@ -182,18 +182,18 @@ namespace WWW_370KAN_COM {
         /// group. Groups are split on "]]". The part before ",[" becomes the source name, with
         /// quotes and brackets removed. Entries are split on "','", with quotes removed, and each
         /// is followed by "---". For example, the group "['src',['ep1','ep2'" gives
-        /// "===src$$$ep1---ep2---". Each group must contain ",[", since itemArray[1] is read
+        /// "===src$$$ep1---ep2---". Each group must contain ",[", since parts[1] is read
         /// directly.
         /// </summary>
         private  string PlayListProcess(string playList){
-           string[]  firstSplit  =  CollectTools.Split( playList,"]]");
+           string[]  groups  =  CollectTools.Split( playList,"]]");
            StringBuilder sb = new StringBuilder();
-           foreach (string item in firstSplit) {               
-               string[] itemArray =   CollectTools.Split(item, ",[");
-               sb.Append(string.Format("==={0}$$$", itemArray[0].Replace("'", "").Replace("[", "")));
-               string[] itemTwo = CollectTools.Split(itemArray[1], "','");
-               foreach (string itemPlay in itemTwo) { 
-                   sb.Append( string.Format("{0}---", itemPlay.Replace("'","")));                   
+           foreach (string group in groups) {               
+               string[] parts =   CollectTools.Split(group, ",[");
+               sb.Append(string.Format("==={0}$$$", parts[0].Replace("'", "").Replace("[", "")));
+               string[] entries = CollectTools.Split(parts[1], "','");
+               foreach (string entry in entries) { 
+                   sb.Append( string.Format("{0}---", entry.Replace("'","")));                   
                }
            }
            return sb.ToString();

@@ -100,10 +100,9 @@ namespace WWW_7TVB_COM
                     // anchor.
                     if (m.ContentUrl == m.PlayUrl)
                     {
-                        string url2 = Cutter.CutString(html,"<a name=\"playlist\"></a>百度影音","</div>",0);
-                        url2 = Cutter.CutString(url2, "' href='", "'", 0);
-                        if (html != null)
-                            m.PlayUrl = websiteUrl + url2;
+                        string playUrl = Cutter.CutString(html,"<a name=\"playlist\"></a>百度影音","</div>",0);
+                        playUrl = Cutter.CutString(playUrl, "' href='", "'", 0);
+                        m.PlayUrl = websiteUrl + playUrl;
                     }
                     // Only an empty Type is filled in from the breadcrumb, so a type already set
                     // from the list page is kept.
@@ -126,7 +125,7 @@ namespace WWW_7TVB_COM
             url = CollectTools.UrlCheck(url);
             HtmlDocument doc = new HtmlDocument();
             string html = CollectTools.GetHtml(url, charset);
-            List<Movie> l = new List<Movie>();
+            List<Movie> movies = new List<Movie>();
             if (html != null)
             {
                 doc.LoadHtml(html);
@@ -162,11 +161,11 @@ namespace WWW_7TVB_COM
                         m.PlayUrl = websiteUrl + Cutter.CutString(node.InnerHtml, "<p class=\"cpl\"><a href=\"", "\"", 0);
                         m.ContentUrl = websiteUrl + Cutter.CutString(node.InnerHtml, "立即观看</a><a href=\"", "\"", 0);
 
-                        l.Add(m);
+                        movies.Add(m);
                     }
                 }
             }
-            return l;
+            return movies;
         }
         public void CollectPlayPage(ref Movie m, string url)
         {
@@ -185,11 +184,11 @@ namespace WWW_7TVB_COM
                     {
                         // The script's src is taken as a site-relative path; the playlist sits in
                         // that script, not in the play page itself.
-                        string url2 = websiteUrl + node.Attributes["src"].Value;
-                        string html2 = CollectTools.GetHtml(url2, charset);
+                        string jsUrl = websiteUrl + node.Attributes["src"].Value;
+                        string jsHtml = CollectTools.GetHtml(jsUrl, charset);
                         // The list is stored URL-escaped inside an unescape('...') call and is
                         // decoded before being reshaped.
-                        string playList = Cutter.CutString(html2, "VideoInfoList=unescape('", "'", 0);
+                        string playList = Cutter.CutString(jsHtml, "VideoInfoList=unescape('", "'", 0);
                         m.PlayList = PlayListProcess(CollectTools.UrlDecode(playList));
                     }
                 }
@@ -202,19 +201,19 @@ namespace WWW_7TVB_COM
         /// </summary>
         private string PlayListProcess(string playList)
         {
-            string[] strs_Leftright = CollectTools.Split(playList, "$$$");
+            string[] sources = CollectTools.Split(playList, "$$$");
             StringBuilder sb = new StringBuilder();
-            foreach (string str1 in strs_Leftright)
+            foreach (string source in sources)
             {
-                string[] strs_Stream = CollectTools.Split(str1, "$$");
-                string name = strs_Stream[0];
+                string[] parts = CollectTools.Split(source, "$$");
+                string name = parts[0];
                 // Each source must hold a "$$" separator; without one, index 1 does not exist and
                 // an exception is thrown.
-                string[] strs_List = CollectTools.Split(strs_Stream[1], "#");
+                string[] episodes = CollectTools.Split(parts[1], "#");
                 sb.Append(string.Format("==={0}$$$",name));
-                foreach (string str2 in strs_List)
+                foreach (string episode in episodes)
                 {
-                    sb.Append(string.Format("{0}---",str2));
+                    sb.Append(string.Format("{0}---",episode));
                 }
             }
             return sb.ToString();

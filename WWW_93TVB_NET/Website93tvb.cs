@@ -149,7 +149,7 @@ namespace WWW_93TVB_NET
             HtmlDocument doc = new HtmlDocument();
             // Only the search word is URL-encoded, with the site charset. The page and searchType
             // values are appended through their string form.
-            string html = CollectTools.GetHtml(searchUrl + "?" + "searchword=" + CollectTools.UrlEncode(searchWord, charset) + "&page=" + page + "&searchtype=" + searchType, charset);
+            string html = CollectTools.GetHtml(searchUrl + "?searchword=" + CollectTools.UrlEncode(searchWord, charset) + "&page=" + page + "&searchtype=" + searchType, charset);
             List<Movie> movies = new List<Movie>();
             if (html != null)
             {
@@ -260,17 +260,17 @@ namespace WWW_93TVB_NET
         /// </summary>
         private string PlayListProcess(string playList)
         {
-            string[] jiList = CollectTools.Split(playList, "]]");
+            string[] sources = CollectTools.Split(playList, "]]");
             StringBuilder sbAll = new StringBuilder();
-            foreach (string ji in jiList)
+            foreach (string source in sources)
             {
                 // The text before ",[" is the source name and the text after it is the URL list; a
                 // piece without it is a source with no URLs.
-                string[] sets = CollectTools.Split(ji, ",[");
+                string[] parts = CollectTools.Split(source, ",[");
                 // Quotes and opening brackets are removed so that only the bare source name
                 // remains.
-                sbAll.Append(string.Format("==={0}$$$", sets[0].Replace("'", "").Replace("[", "")));
-                string[] urls = sets.Length > 1 ? CollectTools.Split(sets[1], "','") : new string[0];
+                sbAll.Append(string.Format("==={0}$$$", parts[0].Replace("'", "").Replace("[", "")));
+                string[] urls = parts.Length > 1 ? CollectTools.Split(parts[1], "','") : new string[0];
                 foreach (string url in urls)
                 {
                     // Only the quotes are stripped here. Any other characters in a URL pass
