@@ -211,9 +211,7 @@ namespace WWW_IQIYI_COM
                         string albumId = Cutter.CutString(sourceContent, "albumId : \"", "\",");
                         string pid = Cutter.CutString(sourceContent, "pid : \"", "\",");
                         string ptype = Cutter.CutString(sourceContent, "ptype : \"", "\",");
-                        string playerType = Cutter.CutString(sourceContent, "\"playerType\":\"", "\"");
-                        string videoId = "http://cache.video.qiyi.com/avlist/" + albumId + "/" + pid + "/" + ptype + "/1/";
-                        m.PlayUrl = videoId;
+                        m.PlayUrl = "http://cache.video.qiyi.com/avlist/" + albumId + "/" + pid + "/" + ptype + "/1/";
                     }
                     #endregion
                 }
@@ -221,8 +219,8 @@ namespace WWW_IQIYI_COM
                 {
                     // This node only gates the branch. The fields below are cut from the raw html
                     // text, so they are left unset when the page layout has no node at this path.
-                    var li_s = doc.DocumentNode.SelectSingleNode("/html[1]/body[1]/div[8]/div[1]/div[2]/div[7]/div[1]");
-                    if (li_s != null)
+                    var infoNode = doc.DocumentNode.SelectSingleNode("/html[1]/body[1]/div[8]/div[1]/div[2]/div[7]/div[1]");
+                    if (infoNode != null)
                     {
                         m.Year = CollectTools.RemoveAllHtml(Cutter.CutString(html, "span>上映：</span>", "</p>"));
                         m.Actor = CollectTools.RemoveAllHtml(Cutter.CutString(html, "span>主演：</span>", "</p>"));
@@ -232,9 +230,7 @@ namespace WWW_IQIYI_COM
                         string albumId = Cutter.CutString(html, "albumId : \"", "\",");
                         string pid = Cutter.CutString(html, "pid : \"", "\",");
                         string ptype = Cutter.CutString(html, "ptype : \"", "\",");
-                        string playerType = Cutter.CutString(html, "\"playerType\":\"", "\"");
-                        string videoId = "http://cache.video.qiyi.com/avlist/" + albumId + "/" + pid + "/" + ptype + "/1/";
-                        m.PlayUrl = videoId;
+                        m.PlayUrl = "http://cache.video.qiyi.com/avlist/" + albumId + "/" + pid + "/" + ptype + "/1/";
                     }
                 }
                 else
@@ -255,9 +251,7 @@ namespace WWW_IQIYI_COM
                         string albumId = Cutter.CutString(sourceContent, "albumId : \"", "\",");
                         string pid = Cutter.CutString(sourceContent, "pid : \"", "\",");
                         string ptype = Cutter.CutString(sourceContent, "ptype : \"", "\",");
-                        string playerType = Cutter.CutString(sourceContent, "\"playerType\":\"", "\"");
-                        string videoId = "http://cache.video.qiyi.com/avlist/" + albumId + "/" + pid + "/" + ptype + "/1/";
-                        m.PlayUrl = videoId;
+                        m.PlayUrl = "http://cache.video.qiyi.com/avlist/" + albumId + "/" + pid + "/" + ptype + "/1/";
                     }
                 }
             }
@@ -275,12 +269,12 @@ namespace WWW_IQIYI_COM
             string html = CollectTools.GetHtml(searchUrl + "q_" + CollectTools.UrlEncode(searchWord, charset) + "_ctg_" + searchType + "_page_" + page, charset);
             // Only the fragment inside the List div is parsed, so the lists sit at the document
             // root and "/ul" finds them.
-            string json = Cutter.CutString(html ?? string.Empty, "<div class=\"List\">", "</div>");
+            string listHtml = Cutter.CutString(html ?? string.Empty, "<div class=\"List\">", "</div>");
 
             List<Movie> ml = new List<Movie>();
             if (html != null)
             {
-                doc.LoadHtml(json);
+                doc.LoadHtml(listHtml);
                 HtmlNodeCollection nodes = doc.DocumentNode.SelectNodes("/ul");
                 if (nodes != null)
                 {
@@ -334,17 +328,17 @@ namespace WWW_IQIYI_COM
                         foreach (HtmlNode li in nodes)
                         {
                             Movie m = new Movie();
-                            string temphtml = li.InnerHtml;
+                            string itemHtml = li.InnerHtml;
                             m.Image = li.SelectSingleNode("./a[1]/img[1]").Attributes["src"].Value;
                             // Type, actor and director are cut from the item's inner HTML because
                             // those lines are marked by label spans rather than by fixed
                             // positions.
-                            m.Type = CollectTools.RemoveAllHtml(Cutter.CutString(temphtml, "<span>类型：</span>", "</p>"));
+                            m.Type = CollectTools.RemoveAllHtml(Cutter.CutString(itemHtml, "<span>类型：</span>", "</p>"));
                             m.Name = li.SelectSingleNode("./a[2]").InnerText;
-                            m.State = Cutter.CutString(temphtml, "<span class=\"imgBg1C\">", "</span>");
-                            m.Actor = CollectTools.RemoveAllHtml(Cutter.CutString(temphtml, "<span>主演：</span>", "</p>"));
+                            m.State = Cutter.CutString(itemHtml, "<span class=\"imgBg1C\">", "</span>");
+                            m.Actor = CollectTools.RemoveAllHtml(Cutter.CutString(itemHtml, "<span>主演：</span>", "</p>"));
                             m.Remarks = CollectTools.RemoveAllHtml(li.SelectSingleNode("./p[2]").InnerText);
-                            m.Director = CollectTools.RemoveAllHtml(Cutter.CutString(temphtml, "<span>导演：</span>", "</p>"));
+                            m.Director = CollectTools.RemoveAllHtml(Cutter.CutString(itemHtml, "<span>导演：</span>", "</p>"));
                             m.ContentUrl = li.SelectSingleNode("./a[2]").Attributes["href"].Value;
 
                             ml.Add(m);
