@@ -111,7 +111,8 @@ namespace Sites
 					if (text != null)
 						page = charset.GetBytes(text);
 				}
-				Write(stream, (page == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") + "\r\nContent-Length: " + (page ?? new byte[0]).Length + "\r\nConnection: close\r\n\r\n");
+				// Every connection is closed after one answer; a client that came through the proxy reads that from Proxy-Connection.
+				Write(stream, (page == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK") + "\r\nContent-Length: " + (page ?? new byte[0]).Length + "\r\nConnection: close\r\nProxy-Connection: close\r\n\r\n");
 				if (page != null)
 					stream.Write(page, 0, page.Length);
 			}
